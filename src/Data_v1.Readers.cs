@@ -6,7 +6,7 @@ namespace v1
     public unsafe partial class Data_v1
     {
         /// <summary>
-        /// Opens a session only if none is open, as GePAVERDataInfo does; the host closes it.
+        /// Opens a session only if none is open, as GetPAVERDataInfo does; the host closes it.
         /// </summary>
         internal static void OpenSes(SESSION Session, bool* IsOpenSes)
         {
@@ -81,7 +81,7 @@ namespace v1
         public void GetMaxData(SESSION Session, List<TPO.Data.CData> datas, void* pProcessCallBack, bool* IsOpenSes)
         {
             OpenSes(Session, IsOpenSes);
-            ReadByChannel(datas, "MAXPE({0})", 1320, GetCurrentMonthMAx(GetCurrentDTTime(Session), 0), pProcessCallBack);
+            ReadByChannel(datas, "MAXPE({0})", 1320, GetCurrentMonthMax(GetCurrentDTTime(Session), 0), pProcessCallBack);
         }
         /// <summary>
         /// Reads the moments of entries 1 (newest) to depth of list LSTnn, maps each requested time
@@ -166,7 +166,7 @@ namespace v1
         {
             ReadProfDays(Session, datas, "GRP25({0:dd.MM.yy}.{1})", pProcessCallBack, IsOpenSes);
         }
-        public void GetPOVEPData(SESSION Session, List<TPO.Data.CData> datas, void* pProcessCallBack, bool* IsOpenSes)
+        public void GetPOWEPData(SESSION Session, List<TPO.Data.CData> datas, void* pProcessCallBack, bool* IsOpenSes)
         {
             ReadProfDays(Session, datas, "POWEP({0:dd.MM.yy})", pProcessCallBack, IsOpenSes);
         }
@@ -196,7 +196,7 @@ namespace v1
         }
         /// <summary>
         /// Index 1 is the latest interval completed by the meter clock: each record is stamped with
-        /// its end, then read through GetPOVEPData.
+        /// its end, then read through GetPOWEPData.
         /// </summary>
         public void GetPAVERData40(SESSION Session, List<TPO.Data.CData40> datas, void* pProcessCallBack, bool* IsOpenSes)
         {
@@ -209,7 +209,7 @@ namespace v1
                 datas[i].DT = dt;
                 data.Add(new TPO.Data.CData((DATA*)datas[i].pdata));
             }
-            GetPOVEPData(Session, data, pProcessCallBack, IsOpenSes);
+            GetPOWEPData(Session, data, pProcessCallBack, IsOpenSes);
         }
     }
 }

@@ -434,8 +434,8 @@ namespace v1
             item.AddTarif(6002);
             item.AddMC(new TPO.Data.DataMC(7930, 3, 57, 10, false));
        
-            item.OnGetData += new TPO.Data.GetDataItemEventHandler(GetPOVEPData);
-            item.OnGetDataInfo += new TPO.Data.GetDataInfoEventHandler(GePAVERDataInfo);
+            item.OnGetData += new TPO.Data.GetDataItemEventHandler(GetPOWEPData);
+            item.OnGetDataInfo += new TPO.Data.GetDataInfoEventHandler(GetPAVERDataInfo);
             item.MCList[0].OnGetMCInfo += new TPO.Data.GetMCInfoEventHandler(GetPAVERMCInfo);
 
             item.OnGetDataLastIndex += new TPO.Data.GetDataLastIndexEventHandler(GetDataLastIndexOne);
@@ -452,7 +452,7 @@ namespace v1
         private static int maxMC=0;
         private static int dtMC=0;
         private static int taver=0;
-        private static byte[] profConfigfVal = new byte[8];
+        private static byte[] profConfigVal = new byte[8];
         private static string[] profObis = new string[] { "", "", "", "", "", "", "", "" };
         private static DateTime lastreadMonth = DateTime.Now;
 
@@ -461,7 +461,7 @@ namespace v1
         /// closes the session in every case, even one the caller had open, and leaves *IsOpenSes
         /// false.
         /// </summary>
-        public void GePAVERDataInfo(SESSION Session, DATA_INFO* pDataInfo, bool* IsOpenSes)
+        public void GetPAVERDataInfo(SESSION Session, DATA_INFO* pDataInfo, bool* IsOpenSes)
         {
                 if (!*IsOpenSes)
                 {
@@ -510,13 +510,13 @@ namespace v1
          /// that day belong to the next month. Example: 20 March with billing day 15 gives 1 April;
          /// 10 March gives 1 March.
          /// </summary>
-         private DateTime GetCurrentMonth(DateTime dt,int biling_day)
+         private DateTime GetCurrentMonth(DateTime dt,int billingDay)
         {
             DateTime result = new DateTime(dt.Year, dt.Month, 1, 0, 0, 0);
-            if (biling_day > 1)
+            if (billingDay > 1)
             {
                 result = new DateTime(dt.Year, dt.Month, 1, 0, 0, 0);
-                if (dt.Day >= biling_day)
+                if (dt.Day >= billingDay)
                     return result.AddMonths(1);
             }
             return result;
@@ -544,12 +544,12 @@ namespace v1
         /// With a billing day above 1 the result is that day of dt's month; a day beyond the month
         /// length throws.
         /// </summary>
-        private DateTime GetCurrentMonthMAx(DateTime dt, int biling_day)
+        private DateTime GetCurrentMonthMax(DateTime dt, int billingDay)
         {
             DateTime result = new DateTime(dt.Year, dt.Month, 1, 0, 0, 0);
-            if (biling_day > 1)
+            if (billingDay > 1)
             {
-                result = new DateTime(dt.Year, dt.Month, biling_day, 0, 0, 0);
+                result = new DateTime(dt.Year, dt.Month, billingDay, 0, 0, 0);
                
             }
             return result;
