@@ -121,12 +121,12 @@ namespace v1
             {
                 minMC = rest[0].MCID;
                 maxMC = *((int*)rest[0].pdata + 10);
-                List<TPO.Data.CData40> group = TakeGroup(rest, FindByDT_MCID40);
+                List<TPO.Data.CData40> group = TakeGroup(rest, FindBy_MCID_Index40);
                 DateTime dt = GetLSTValue(2, maxMC);
                 ce308.Prot.dll.Read(string.Format("ENMPE({0}.{1})", minMC - 1099, maxMC));
                 for (int i = 0; i < ce308.Prot.dll.valuesArr.Count; i++)
                 {
-                    dtMC = 1200 + i;
+                    tarifFind = 1200 + i;
                     TPO.Data.CData40 data = group.Find(FindBy_MCID_Index_Tarif40);
                     if (data != null)
                         SetValueToDayData40(ce308.Prot.dll.valuesArr[i], data, dt, maxMC, false, pProcessCallBack);

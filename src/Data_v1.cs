@@ -450,7 +450,7 @@ namespace v1
         /// </summary>
         private static int minMC=0;
         private static int maxMC=0;
-        private static int dtMC=0;
+        private static int tarifFind=0;
         private static int taver=0;
         private static byte[] profConfigVal = new byte[8];
         private static string[] profObis = new string[] { "", "", "", "", "", "", "", "" };
@@ -587,7 +587,7 @@ namespace v1
             return entity.MCID == minMC && dt == dtFind;
         }
  
-        static unsafe bool FindByDT_MCID40(TPO.Data.CData40 entity)
+        static unsafe bool FindBy_MCID_Index40(TPO.Data.CData40 entity)
         {
             // Field 10 of the record, read as an int, is compared with maxMC, which here holds an
             // index, not a channel id.
@@ -595,8 +595,7 @@ namespace v1
         }
         static unsafe bool FindBy_MCID_Index_Tarif40(TPO.Data.CData40 entity)
         {
-            // Here dtMC holds a tariff id, not a date or channel.
-            return entity.MCID == minMC && *((int*)entity.pdata + 10) == maxMC && entity.TariffID == dtMC;
+            return entity.MCID == minMC && *((int*)entity.pdata + 10) == maxMC && entity.TariffID == tarifFind;
         }
         static bool FindByProfilDT_MCID40(TPO.Data.CData40 entity)
         {
