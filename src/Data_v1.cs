@@ -36,30 +36,30 @@ namespace v1
             data_tree.AddTreeItem(1310, true, -1, TPO.SectionType.DATA);
             data_tree.AddTreeItem(1311, true, -1, TPO.SectionType.DATA);
             data_tree.AddTreeItem(1312, true, -1, TPO.SectionType.DATA);
-            var a_1  = readDataQual.createQual208(20);  data_section.AddItem(a_1);  data_tree.AddItem(a_1,2);
-            var pa = createPAVER(21); data_section.AddItem(pa); data_tree.AddItem(pa,2);
+            AddItem(readDataQual.createQual208(20), 2);
+            AddItem(createPAVER(21), 2);
            
             // In createPeriodArhiv208 the switch key is id minus 5, so id 5 selects the
             // current-values branch, ids 10 to 15 select the day, month and year handlers, and any
             // id outside 5 to 15 gets no data handler.
-            var a_13 = createPeriodArhiv208(5, 1307, 4, 6); data_section.AddItem(a_13); data_tree.AddItem(a_13, 0);
+            AddItem(createPeriodArhiv208(5, 1307, 4, 6), 0);
             
-            var a1  = createPeriodArhiv208(10, 1301, 4, 3); data_section.AddItem(a1); data_tree.AddItem(a1, 0);
-            var a2 = createPeriodArhiv208(12, 1300, 4, 4); data_section.AddItem(a2); data_tree.AddItem(a2, 0);
-            var a3 = createPeriodArhiv208(14, 1304, 4, 5); data_section.AddItem(a3); data_tree.AddItem(a3, 0);
+            AddItem(createPeriodArhiv208(10, 1301, 4, 3), 0);
+            AddItem(createPeriodArhiv208(12, 1300, 4, 4), 0);
+            AddItem(createPeriodArhiv208(14, 1304, 4, 5), 0);
            
-            var a4 = createPeriodArhiv208(11, 1303, 5, 3); data_section.AddItem(a4); data_tree.AddItem(a4, 0);
-            var a5 = createPeriodArhiv208(13, 1302, 5, 4); data_section.AddItem(a5); data_tree.AddItem(a5, 0);
-            var a6 = createPeriodArhiv208(15, 1305, 5, 5); data_section.AddItem(a6); data_tree.AddItem(a6, 0);
+            AddItem(createPeriodArhiv208(11, 1303, 5, 3), 0);
+            AddItem(createPeriodArhiv208(13, 1302, 5, 4), 0);
+            AddItem(createPeriodArhiv208(15, 1305, 5, 5), 0);
 
-            var a7 = createProfil(25, 7910, 1, 1); data_section.AddItem(a7); data_tree.AddItem(a7, 1);
-            var a8 = createProfil25(26, 7920, 1, 1); data_section.AddItem(a8); data_tree.AddItem(a8, 1);
+            AddItem(createProfil(25, 7910, 1, 1), 1);
+            AddItem(createProfil25(26, 7920, 1, 1), 1);
 
 
             
             // Id 16 goes through createMax, not the archive factory, so it carries its own three
             // tariffs and a single channel.
-            var a9 = createMax(16, 1306, 2, 4); data_section.AddItem(a9); data_tree.AddItem(a9, 0);
+            AddItem(createMax(16, 1306, 2, 4), 0);
         }
         /// <summary>
         /// Maximum-demand item: tariffs 1320 to 1322 and one channel, filled by GetMaxData.
