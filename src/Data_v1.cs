@@ -207,7 +207,7 @@ namespace v1
         }
         /// <summary>
         /// Like createPeriodArhiv but with tariffs 1215 and 1216 instead of 1211 to 1213, and every
-        /// dated branch also registers a last-index handler: 128 for days, Module1.bl for months,
+        /// dated branch also registers a last-index handler: 128 for days, Module1.monthDepth for months,
         /// 10 for years.
         /// </summary>
         public TPO.Data.DataItem createPeriodArhiv208(int id, int captID, int valueType, int periodType)
@@ -288,7 +288,7 @@ namespace v1
                     sw = System.IO.File.AppendText(fileName);
                 }
 
-                sw.WriteLine(string.Format("{0}", value));
+                sw.WriteLine(value);
 
             }
             catch (Exception E)
@@ -368,11 +368,11 @@ namespace v1
         }
         public void GetMonthDateFix(SESSION Session, List<TPO.Data.CData> datas, void* pProcessCallBack, bool* IsOpenSes)
         {
-            GetDayDataXXMask(Session, 2, false,40, datas, pProcessCallBack, IsOpenSes, 1);
+            GetDayDataXXMask(Session, 2, false,Module1.monthDepth, datas, pProcessCallBack, IsOpenSes, 1);
         }
         public void GetMonthDateBy(SESSION Session, List<TPO.Data.CData> datas, void* pProcessCallBack, bool* IsOpenSes)
         {
-            GetDayDataXXMask(Session, 2, true,40, datas, pProcessCallBack, IsOpenSes, 1);
+            GetDayDataXXMask(Session, 2, true,Module1.monthDepth, datas, pProcessCallBack, IsOpenSes, 1);
         }
         public void GetYearDateFix(SESSION Session, List<TPO.Data.CData> datas, void* pProcessCallBack, bool* IsOpenSes)
         {
@@ -499,7 +499,7 @@ namespace v1
         }
         public uint GetDataLastIndexMonth()
         {
-            return (uint)Module1.bl;
+            return (uint)Module1.monthDepth;
         }
         public uint GetDataLastIndexYear()
         {
@@ -515,7 +515,6 @@ namespace v1
             DateTime result = new DateTime(dt.Year, dt.Month, 1, 0, 0, 0);
             if (billingDay > 1)
             {
-                result = new DateTime(dt.Year, dt.Month, 1, 0, 0, 0);
                 if (dt.Day >= billingDay)
                     return result.AddMonths(1);
             }

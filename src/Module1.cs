@@ -5,6 +5,6 @@ namespace v1
         /// <summary>
         /// Depth of the month archive, the entries that GetMonthDateFix reads.
         /// </summary>
-        public static int bl = 40;
+        public static int monthDepth = 40;
     }
 }
